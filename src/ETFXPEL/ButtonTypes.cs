@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace ETFXPEL
+{
+    public enum ButtonTypes
+    {
+        NotDefined,
+        Previous,
+        Next
+    }
+}

@@ -1,0 +1,43 @@
+using Mirror;
+using UnityEngine;
+
+public class HookSpikeDestroy : NetworkBehaviour
+{
+    public float destroyTime = 5f;
+    public Transform startpoint;
+    public WindFloat windFloat;
+
+    void Start()
+    {
+        Vector3 transformik = startpoint.transform.position + new Vector3(0, -6, 0f);
+        startpoint.transform.position = transformik;
+
+        startpoint.transform.position = transformik;
+        windFloat.enabled = true;
+
+        if (isServer)
+        {
+            Invoke("DestroyOnServer", destroyTime);
+        }
+    }
+
+    [Server]
+    void DestroyOnServer()
+    {
+        RpcDestroyOnClients();
+        NetworkServer.Destroy(gameObject);
+    }
+
+    [ClientRpc]
+    void RpcDestroyOnClients()
+    {
+        if (!isServer) 
+        {
+            Destroy(gameObject);
+        }
+    }
+    void Update()
+    {
+
+    }
+}

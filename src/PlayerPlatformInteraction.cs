@@ -1,0 +1,69 @@
+using UnityEngine;
+using Mirror;
+
+public class PlayerPlatformInteraction : NetworkBehaviour
+{
+    // Çarpışma başladığında çalışacak
+    private void OnCollisionEnter(Collision collision)
+    {
+        if (isServer)  // Yalnızca server'da çalışsın
+        {
+            if (collision.gameObject.CompareTag("Platform"))
+            {
+                if (collision.gameObject.GetComponent<NetworkIdentity>() != null)
+                {
+                    // Oyuncuyu platformun child'ı yap
+                    RpcSetParent(collision.gameObject, gameObject);
+
+                    // Platformun Rigidbody'si varsa kinematik yapalım
+                    Rigidbody platformRb = collision.gameObject.GetComponent<Rigidbody>();
+                    if (platformRb != null)
+                    {
+                        platformRb.isKinematic = true;  // Platform hareket etmeyecek
+                    }
+                }
+            }
+        }
+    }
+
+    // Çarpışma sona erdiğinde çalışacak
+    private void OnCollisionExit(Collision collision)
+    {
+        if (isServer)  // Yalnızca server'da çalışsın
+        {
+            if (collision.gameObject.CompareTag("Platform"))
+            {
+                // Oyuncunun platforma bağlı parentlığını kaldır
+                RpcRemoveParent(collision.gameObject, gameObject);
+
+                // Platformun fizik etkileşimini geri al
+                Rigidbody platformRb = collision.gameObject.GetComponent<Rigidbody>();
+                if (platformRb != null)
+                {
+                    platformRb.isKinematic = false;  // Platform hareket edecek
+                }
+            }
+        }
+    }
+
+    // RPC ile oyuncunun parentını platform olarak ayarlayacak
+    [ClientRpc]
+    private void RpcSetParent(GameObject platform, GameObject player)
+    {
+        if (platform != null && player != null)
+        {
+            player.transform.SetParent(platform.transform);
+        }
+    }
+
+    // RPC ile oyuncunun parentlığını kaldıracak
+    [ClientRpc]
+    private void RpcRemoveParent(GameObject platform, GameObject player)
+    {
+        if (platform != null && player != null)
+        {
+            // Oyuncunun parentlığını sıfırlıyoruz
+            player.transform.SetParent(null);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum Status
+{
+    walk,
+    sit,
+    auction,
+    bergain,
+    stuff,
+    nothing
+}
