@@ -224,6 +224,7 @@ public class GameManager : NetworkBehaviour
 
     void OnPlayerIconChanged(int oldIndex, int newIndex)
     {
+        playerIcon.sprite = sprites[newIndex].sprite;
     }
 
 

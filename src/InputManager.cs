@@ -62,7 +62,7 @@ public class InputManager : NetworkBehaviour
         FirstPersonController player = playerIdentity.GetComponent<FirstPersonController>();
         if (player != null)
         {
-            player.NetworkisSlide = !player.isSlide;
+            player.isSlide = !player.isSlide;
         }
     }
 

@@ -7,5 +7,5 @@ public enum Status
     auction,
     bergain,
     stuff,
-    nothing
+    none
 }
