@@ -249,7 +249,11 @@ public static class Program
         var cam = player.transform.GetChild(0);
         var spawned = new List<string>();
         foreach (var identity in NetworkServer.spawned.Values)
-            if (identity.gameObject != player && identity.gameObject != other) spawned.Add(identity.name);
+            if (identity.gameObject != player && identity.gameObject != other)
+            {
+                var moving = identity.GetComponent<Rigidbody>();
+                spawned.Add(moving == null || moving.isKinematic ? identity.name : identity.name + " " + identity.transform.position);
+            }
         return FormattableString.Invariant(
             $"frame {Time.frameCount} pos {player.transform.position} vel {rb.linearVelocity} walk {fpc.walkSpeed} grounded {fpc.isGrounded} kinematic {rb.isKinematic} parent {Name(player.transform.parent)} anim [{string.Join(",", Array.FindAll(Flags, anim.GetBool))}] fov {cam.GetComponent<Camera>().fieldOfView:F1} camY {cam.localPosition.y:F2} | p2 pos {other.transform.position} parent {Name(other.transform.parent)} | spawned {string.Join(",", spawned)}");
     }

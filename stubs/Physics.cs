@@ -43,7 +43,6 @@ namespace UnityEngine
     public class Collision
     {
         public GameObject gameObject;
-        public Collider collider;
     }
 
     public struct RaycastHit
@@ -68,14 +67,7 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         static List<(Collider, Collider)> touching = new List<(Collider, Collider)>();
 
-        static List<T> Live<T>() where T : Component
-        {
-            var found = new List<T>();
-            foreach (var go in Engine.Scene())
-                foreach (var c in go.components)
-                    if (c is T t) found.Add(t);
-            return found;
-        }
+        static List<T> Live<T>() where T : Component => new List<T>(Object.FindObjectsByType<T>(FindObjectsSortMode.None));
 
         internal static void Reset() => touching.Clear();
 
@@ -186,7 +178,7 @@ namespace UnityEngine
             if (!trigger && phase == "Stay") return;
             foreach (var (self, other) in new[] { (a, b), (b, a) })
             {
-                object arg = trigger ? other : new Collision { gameObject = other.gameObject, collider = other };
+                object arg = trigger ? other : new Collision { gameObject = other.gameObject };
                 foreach (var c in self.gameObject.components.ToArray())
                     Engine.Send(c, (trigger ? "OnTrigger" : "OnCollision") + phase, arg);
             }
