@@ -23,13 +23,12 @@ public static class Level
         return go;
     }
 
-    static Collider Box(string name, Vector3 position, Vector3 scale, bool trigger = false)
+    public static GameObject Box(string name, Vector3 position, Vector3 scale, bool trigger = false)
     {
         var go = Make(name, position);
         go.transform.localScale = scale;
-        var box = go.AddComponent<Collider>();
-        box.isTrigger = trigger;
-        return box;
+        go.AddComponent<Collider>().isTrigger = trigger;
+        return go;
     }
 
     static GameObject Prefab(string name)
@@ -43,15 +42,15 @@ public static class Level
     public static CustomNetworkManager Build()
     {
         Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
-        Box("Wall", new Vector3(0, 5, 45), new Vector3(40, 10, 10)).gameObject.layer = GrappleLayer;
+        Box("Wall", new Vector3(0, 5, 45), new Vector3(40, 10, 10)).layer = GrappleLayer;
 
-        var crate = Box("Crate", new Vector3(0, 2, -10), new Vector3(2, 4, 2)).gameObject;
+        var crate = Box("Crate", new Vector3(0, 2, -10), new Vector3(2, 4, 2));
         crate.layer = GrappleLayer;
         crate.AddComponent<Rigidbody>();
         crate.AddComponent<NetworkIdentity>();
         crate.AddComponent<NetworkRigidbodySync>();
 
-        var sphere = Box("ChainSphere", new Vector3(1, 1, 0), new Vector3(6, 4, 6), true).gameObject;
+        var sphere = Box("ChainSphere", new Vector3(1, 1, 0), new Vector3(6, 4, 6), true);
         sphere.AddComponent<NetworkIdentity>();
         var chain = sphere.AddComponent<ChainSphere>();
         chain.rope = sphere.AddComponent<Rope>();
@@ -59,11 +58,11 @@ public static class Level
         chain.connection2 = sphere.AddComponent<RopeConnection>();
         chain.rope.enabled = chain.connection1.enabled = chain.connection2.enabled = false;
 
-        var pad = Box("JumpPad", new Vector3(-8, 0.05f, 0), new Vector3(3, 0.1f, 3), true).gameObject;
+        var pad = Box("JumpPad", new Vector3(-8, 0.05f, 0), new Vector3(3, 0.1f, 3), true);
         pad.AddComponent<NetworkIdentity>();
         pad.AddComponent<JumpPlatform>().chainSphere = chain;
 
-        var platform = Box("MovingPlatform", new Vector3(8, 0.25f, 0), new Vector3(4, 0.5f, 4), true).gameObject;
+        var platform = Box("MovingPlatform", new Vector3(8, 0.25f, 0), new Vector3(4, 0.5f, 4), true);
         platform.tag = "Platform";
         platform.AddComponent<Animator>().enabled = false;
         platform.AddComponent<Rigidbody>().isKinematic = true;

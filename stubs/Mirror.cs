@@ -133,9 +133,8 @@ namespace Mirror
             if (!syncVars.TryGetValue(type, out var fields))
             {
                 var found = new List<FieldInfo>();
-                for (var t = type; t != null; t = t.BaseType)
-                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (f.IsDefined(typeof(SyncVarAttribute))) found.Add(f);
+                foreach (var f in UnityEngine.Object.Fields(type))
+                    if (f.IsDefined(typeof(SyncVarAttribute))) found.Add(f);
                 syncVars[type] = fields = found.ToArray();
             }
             return fields;

@@ -84,11 +84,8 @@ public class NetworkTests : Scene
     public void PlatformContactParentsThePlayerAndHoldsTheBodyStill()
     {
         var players = Level.Start();
-        var platform = new GameObject("Lift");
+        var platform = Level.Box("Lift", new Vector3(0, 0.25f, 5), new Vector3(2, 0.5f, 2));
         platform.tag = "Platform";
-        platform.transform.position = new Vector3(0, 0.25f, 5);
-        platform.transform.localScale = new Vector3(2, 0.5f, 2);
-        platform.AddComponent<Collider>();
         var body = platform.AddComponent<Rigidbody>();
         platform.AddComponent<NetworkIdentity>();
         Step();

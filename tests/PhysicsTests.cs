@@ -4,20 +4,11 @@ using Xunit;
 
 public class PhysicsTests : Scene
 {
-    static GameObject Box(string name, Vector3 position, Vector3 scale, bool trigger = false)
-    {
-        var go = new GameObject(name);
-        go.transform.position = position;
-        go.transform.localScale = scale;
-        go.AddComponent<Collider>().isTrigger = trigger;
-        return go;
-    }
-
     [Fact]
     public void BodyFallsAndComesToRestOnAFloor()
     {
-        Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(10, 1, 10));
-        var body = Box("Body", new Vector3(0, 3, 0), Vector3.one).AddComponent<Rigidbody>();
+        Level.Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(10, 1, 10));
+        var body = Level.Box("Body", new Vector3(0, 3, 0), Vector3.one).AddComponent<Rigidbody>();
         Step(10);
         Assert.True(body.linearVelocity.y < -1.5f && body.position.y < 3f);
         Step(100);
@@ -28,8 +19,8 @@ public class PhysicsTests : Scene
     [Fact]
     public void RayReportsTheNearestHitInItsLengthMaskAndOutsideItsStart()
     {
-        Box("Near", new Vector3(0, 0, 5), new Vector3(4, 4, 1)).layer = 6;
-        Box("Far", new Vector3(0, 0, 9), new Vector3(4, 4, 1));
+        Level.Box("Near", new Vector3(0, 0, 5), new Vector3(4, 4, 1)).layer = 6;
+        Level.Box("Far", new Vector3(0, 0, 9), new Vector3(4, 4, 1));
         Step();
 
         Assert.True(Physics.Raycast(Vector3.zero, Vector3.forward, out var hit, 20f));
@@ -48,10 +39,10 @@ public class PhysicsTests : Scene
     [Fact]
     public void SwingPushesAHangingBodyUpToItsSpeedCap()
     {
-        Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
+        Level.Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
         var anchor = new GameObject("Anchor");
         anchor.transform.position = new Vector3(0, 5, 0);
-        var body = Box("Body", new Vector3(0, 0.5f, 0), Vector3.one);
+        var body = Level.Box("Body", new Vector3(0, 0.5f, 0), Vector3.one);
         var swing = body.AddComponent<RopeSwing>();
         swing.playerRb = body.AddComponent<Rigidbody>();
         swing.ropeAttachment = anchor.transform;
@@ -71,11 +62,11 @@ public class PhysicsTests : Scene
     [Fact]
     public void ChainJoinsTwoPlayersOnceAndRemovesTheJointsWhenDestroyed()
     {
-        var chain = Box("Chain", Vector3.zero, new Vector3(6, 2, 2), true).AddComponent<ChainMovement>();
+        var chain = Level.Box("Chain", Vector3.zero, new Vector3(6, 2, 2), true).AddComponent<ChainMovement>();
         var players = new GameObject[2];
         for (int i = 0; i < 2; i++)
         {
-            players[i] = Box("Player" + i, new Vector3(i * 2 - 1, 0, 0), Vector3.one);
+            players[i] = Level.Box("Player" + i, new Vector3(i * 2 - 1, 0, 0), Vector3.one);
             players[i].tag = "Player";
             players[i].AddComponent<Rigidbody>().isKinematic = true;
         }
