@@ -37,16 +37,16 @@ public class ChainMovement : MonoBehaviour
                 player1.gameObject.AddComponent<Rigidbody>(); 
             }
 
+            if (player2.GetComponent<Rigidbody>() == null)
+            {
+                player2.gameObject.AddComponent<Rigidbody>(); 
+            }
+
             springJoint1 = player1.gameObject.AddComponent<SpringJoint>();
             springJoint1.connectedBody = player2.GetComponent<Rigidbody>();
             springJoint1.spring = springForce;
             springJoint1.damper = springDamper;
             springJoint1.maxDistance = maxDistance;
-
-            if (player2.GetComponent<Rigidbody>() == null)
-            {
-                player2.gameObject.AddComponent<Rigidbody>(); 
-            }
 
             springJoint2 = player2.gameObject.AddComponent<SpringJoint>();
             springJoint2.connectedBody = player1.GetComponent<Rigidbody>();

@@ -1,3 +1,4 @@
+using System.Linq;
 using Mirror;
 using UnityEngine;
 
@@ -19,7 +20,7 @@ public class ChainedPlayer : NetworkBehaviour
             }
             else
             {
-                leader = NetworkServer.connections[NetworkServer.connections.Count - 2].identity;
+                leader = NetworkServer.connections.Values.ElementAt(NetworkServer.connections.Count - 2).identity;
             }
         }
     }
@@ -55,7 +56,11 @@ public class ChainedPlayer : NetworkBehaviour
 
     public void SetLeader(NetworkIdentity newLeader)
     {
-        if (isLocalPlayer)
+        if (isServer)
+        {
+            leader = newLeader;
+        }
+        else if (isLocalPlayer)
         {
             CmdSetLeader(newLeader);
         }

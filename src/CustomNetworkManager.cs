@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Mirror;
 
@@ -11,10 +12,10 @@ public class CustomNetworkManager : NetworkManager
 
         if (players.Length > 1)
         {
-            ChainedPlayer current = players[players.Length - 1].GetComponent<ChainedPlayer>();
-            ChainedPlayer previous = players[players.Length - 2].GetComponent<ChainedPlayer>();
+            ChainedPlayer current = conn.identity.GetComponent<ChainedPlayer>();
+            NetworkIdentity previous = NetworkServer.connections.Values.ElementAt(NetworkServer.connections.Count - 2).identity;
             
-            current.SetLeader(previous.GetComponent<NetworkIdentity>());
+            current.SetLeader(previous);
         }
     }
 }

@@ -133,8 +133,8 @@ public class GrapplingHook : NetworkBehaviour
     [Command]
     void CmdSpawnObject(Vector3 position, Vector3 normal)
     {
-        // Ensure spawnPrefab is set before using it
-        if (spawnPrefab != null)
+        // Ensure spawnPrefab is set, and the point is within the hook's reach, before using it
+        if (spawnPrefab != null && Vector3.Distance(position, playerCamera.transform.position) <= maxDistance)
         {
             var obj = Quaternion.LookRotation(normal);
             NetworkServer.Spawn(Instantiate(spawnPrefab, position, obj));
@@ -239,7 +239,7 @@ public class GrapplingHook : NetworkBehaviour
         {
             if (isHookedObjectKinematic)
             {
-                hookedObject.position = Vector3.MoveTowards(hookedObject.position, grapplePoint, objectPullSpeed * Time.deltaTime);
+                hookedObject.position = Vector3.MoveTowards(hookedObject.position, hookPoint.position, objectPullSpeed * Time.deltaTime);
             }
             else
             {
@@ -261,7 +261,7 @@ public class GrapplingHook : NetworkBehaviour
         {
             // Combine direction with the directional velocity
             Vector3 finalVelocity = (direction + directionalVelocity).normalized * currentPullSpeed;
-            playerRb.AddForce(finalVelocity, ForceMode.VelocityChange);
+            playerRb.linearVelocity = finalVelocity;
         }
     }
 
@@ -276,7 +276,7 @@ public class GrapplingHook : NetworkBehaviour
             Rigidbody objRb = obj.GetComponent<Rigidbody>();
             if (objRb != null)
             {
-                objRb.AddForce(force * pullSpeed, ForceMode.VelocityChange);
+                objRb.linearVelocity = force * pullSpeed;
                 RpcApplyForce(objectNetId, force, pullSpeed);
             }
         }
@@ -285,7 +285,13 @@ public class GrapplingHook : NetworkBehaviour
     [Command]
     void CmdApplyForce(uint objectNetId, Vector3 force, float pullSpeed)
     {
-        ApplyForceOnServer(objectNetId, force, pullSpeed);
+        // Only a body within the hook's reach, at most as fast as Pull sends it (|force| <= 1.5, objectPullSpeed)
+        NetworkIdentity obj = null;
+        if (NetworkServer.spawned.TryGetValue(objectNetId, out obj) &&
+            System.Array.Exists(Physics.OverlapSphere(playerCamera.transform.position, maxDistance), c => c.attachedRigidbody == obj.GetComponent<Rigidbody>()))
+        {
+            ApplyForceOnServer(objectNetId, Vector3.ClampMagnitude(force, 1.5f), objectPullSpeed);
+        }
     }
 
     [ClientRpc]
@@ -299,7 +305,7 @@ public class GrapplingHook : NetworkBehaviour
                 Rigidbody objRb = obj.GetComponent<Rigidbody>();
                 if (objRb != null)
                 {
-                    objRb.AddForce(force * pullSpeed, ForceMode.VelocityChange);
+                    objRb.linearVelocity = force * pullSpeed;
                 }
             }
         }

@@ -24,7 +24,7 @@ public class JumpPlatform : NetworkBehaviour
             {
                 ApplyForceToAllPlayers();
             }
-            else
+            else if (other.GetComponent<NetworkIdentity>() == NetworkClient.localPlayer)
             {
                 CmdApplyForce();
             }
@@ -44,9 +44,14 @@ public class JumpPlatform : NetworkBehaviour
     }
 
     [Command(requiresAuthority = false)]
-    private void CmdApplyForce()
+    private void CmdApplyForce(NetworkConnectionToClient sender = null)
     {
-        ApplyForceToAllPlayers();
+        // Only for a client whose own player is on the pad here and not launched yet
+        NetworkIdentity player = sender.identity;
+        if (player != null && playersInTrigger.Contains(player.GetComponent<Rigidbody>()) && !player.GetComponent<FirstPersonController>().isSlide)
+        {
+            ApplyForceToAllPlayers();
+        }
     }
 
     [Server]

@@ -112,7 +112,10 @@ public class MovingPlatform : NetworkBehaviour
     void RemoveParent(NetworkIdentity playerIdentity)
     {
         playerIdentity.transform.SetParent(null);
-        parentIdentity = null;
+        if (parentIdentity == playerIdentity)
+        {
+            parentIdentity = null;
+        }
         RpcRemoveParent(playerIdentity);
     }
 

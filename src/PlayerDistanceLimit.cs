@@ -42,7 +42,7 @@ public class PlayerDistanceLimit : NetworkBehaviour
                     float pullForce = Mathf.Clamp(stretchAmount - elasticity, 0f, maxDistance) * pullStrength;
 
                     // Kuvvet uyguluyoruz
-                    playerRb.AddForce(pullDirection * pullForce, ForceMode.VelocityChange);
+                    playerRb.AddForce(pullDirection * pullForce, ForceMode.Force);
                 }
             }
 
@@ -51,14 +51,14 @@ public class PlayerDistanceLimit : NetworkBehaviour
             {
                 // Çekim kuvveti uygula
                 Vector3 pullDirection = (targetObject.position - transform.position).normalized;
-                playerRb.AddForce(pullDirection * pullStrength, ForceMode.VelocityChange);
+                playerRb.AddForce(pullDirection * pullStrength, ForceMode.Force);
             }
         }
         else
         {
             // Sahnedeki tüm PlayerCheck'leri bulun
             PlayerCheck[] allPlayers = FindObjectsByType<PlayerCheck>(FindObjectsSortMode.None);
-            Transform ownRootTransform = transform.root.transform; // Bu objenin root'u
+            Transform ownRootTransform = GetComponentInParent<PlayerCheck>().transform; // Bu oyuncunun root'u
 
             foreach (PlayerCheck player in allPlayers)
             {
@@ -72,7 +72,7 @@ public class PlayerDistanceLimit : NetworkBehaviour
         }
 
         // Hedef kendi oyuncumuzsa, hedefi temizle
-        if (targetObject != null && targetObject == transform.root.GetComponent<PlayerCheck>().gameObject.transform)
+        if (targetObject != null && targetObject == GetComponentInParent<PlayerCheck>().gameObject.transform)
         {
             targetObject = null;
         }
@@ -90,7 +90,7 @@ public class PlayerDistanceLimit : NetworkBehaviour
     {
         if (isServer)
         {
-            CmdPullPlayer(target);
+            targetObject = target;
         }
         else
         {

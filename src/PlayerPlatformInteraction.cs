@@ -1,8 +1,12 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Mirror;
 
 public class PlayerPlatformInteraction : NetworkBehaviour
 {
+    // Platformdaki oyuncu sayısı ve platformun ilk kinematik durumu
+    private static readonly Dictionary<Rigidbody, (bool wasKinematic, int players)> platforms = new Dictionary<Rigidbody, (bool wasKinematic, int players)>();
+
     // Çarpışma başladığında çalışacak
     private void OnCollisionEnter(Collision collision)
     {
@@ -19,6 +23,8 @@ public class PlayerPlatformInteraction : NetworkBehaviour
                     Rigidbody platformRb = collision.gameObject.GetComponent<Rigidbody>();
                     if (platformRb != null)
                     {
+                        platforms.TryGetValue(platformRb, out var platform);
+                        platforms[platformRb] = (platform.players == 0 ? platformRb.isKinematic : platform.wasKinematic, platform.players + 1);
                         platformRb.isKinematic = true;  // Platform hareket etmeyecek
                     }
                 }
@@ -36,11 +42,19 @@ public class PlayerPlatformInteraction : NetworkBehaviour
                 // Oyuncunun platforma bağlı parentlığını kaldır
                 RpcRemoveParent(collision.gameObject, gameObject);
 
-                // Platformun fizik etkileşimini geri al
+                // Son oyuncu inince platformun fizik etkileşimini geri al
                 Rigidbody platformRb = collision.gameObject.GetComponent<Rigidbody>();
-                if (platformRb != null)
+                if (platformRb != null && platforms.TryGetValue(platformRb, out var platform))
                 {
-                    platformRb.isKinematic = false;  // Platform hareket edecek
+                    if (platform.players > 1)
+                    {
+                        platforms[platformRb] = (platform.wasKinematic, platform.players - 1);
+                    }
+                    else
+                    {
+                        platforms.Remove(platformRb);
+                        platformRb.isKinematic = platform.wasKinematic;  // Platform ilk durumuna döner
+                    }
                 }
             }
         }

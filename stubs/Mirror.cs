@@ -174,6 +174,7 @@ namespace Mirror
     public static class NetworkClient
     {
         public static Dictionary<uint, NetworkIdentity> spawned => NetworkServer.spawned;
+        public static NetworkIdentity localPlayer => NetworkServer.connections.TryGetValue(0, out var host) ? host.identity : null;
     }
 
     public class NetworkManager : MonoBehaviour

@@ -84,7 +84,7 @@ public class NetworkTests : Scene
     public void PlatformContactParentsThePlayerAndHoldsTheBodyStill()
     {
         var players = Level.Start();
-        var platform = Level.Box("Lift", new Vector3(0, 0.25f, 5), new Vector3(2, 0.5f, 2));
+        var platform = Level.Box("Lift", new Vector3(0, 0.25f, 5), new Vector3(6, 0.5f, 2));
         platform.tag = "Platform";
         var body = platform.AddComponent<Rigidbody>();
         platform.AddComponent<NetworkIdentity>();
@@ -96,10 +96,43 @@ public class NetworkTests : Scene
         Assert.Same(platform.transform, players[0].transform.parent);
         Assert.True(body.isKinematic);
 
-        players[0].transform.position = new Vector3(0, 1, -3);
+        // The second player, two metres to the side, is still on it.
+        players[0].transform.position = new Vector3(-4, 1, 5);
         Step();
         Assert.Null(players[0].transform.parent);
+        Assert.True(body.isKinematic);
+
+        players[0].transform.position = new Vector3(0, 1, -3);
+        Step(2);
+        Assert.Null(players[0].transform.parent);
         Assert.False(body.isKinematic);
+
+        // A platform kinematic to begin with stays so.
+        body.isKinematic = true;
+        players[0].transform.position = new Vector3(0, 1, 5);
+        Step();
+        players[0].transform.position = new Vector3(0, 1, -3);
+        Step(2);
+        Assert.True(body.isKinematic);
+    }
+
+    [Fact]
+    public void EachJoiningPlayerFollowsThePreviousOneWhateverItsConnectionId()
+    {
+        var manager = Level.Build();
+        manager.StartHost();
+        Step();
+        var previous = NetworkServer.connections[0].identity;
+        foreach (var id in new[] { 2, 1 })
+        {
+            var conn = new NetworkConnectionToClient(id);
+            manager.OnServerAddPlayer(conn);
+            var chained = conn.identity.GetComponent<ChainedPlayer>();
+            Assert.Same(previous, chained.leader);
+            Step();
+            Assert.Same(previous, chained.leader);
+            previous = conn.identity;
+        }
     }
 
     [Fact]
@@ -165,7 +198,19 @@ public class NetworkTests : Scene
 
         players[0].transform.position = new Vector3(0, 1, 20);
         Step();
-        Assert.InRange(players[0].transform.position.z, 19f, 19.5f);
+        Assert.InRange(players[0].transform.position.z, 19.98f, 19.99f);
+
+        // Carried by the moving platform, so its root is the platform: it still targets the other player, and throws nothing.
+        players[0].transform.position = new Vector3(8, 1, 0);
+        Step();
+        Assert.Same(Find<MovingPlatform>().transform, players[0].transform.parent);
+        limit.targetObject = null;
+        var (stderr, log) = (System.Console.Error, new System.IO.StringWriter());
+        System.Console.SetError(log);
+        Step();
+        System.Console.SetError(stderr);
+        Assert.Same(players[1].transform, limit.targetObject);
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]

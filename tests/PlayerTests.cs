@@ -127,7 +127,7 @@ public class PlayerTests : Scene
         Place(new Vector3(0, 1, 30));
         Hold("Mouse0", 3);
         var rope = manager.grapplingHook.rope;
-        Assert.True(body.linearVelocity.z > 15f);
+        Assert.InRange(body.linearVelocity.magnitude, 10f, 10.5f);
         // Stretched at the last physics step from the hook point to the wall; the player has moved on since.
         float reach = Vector3.Distance(manager.grapplingHook.hookPoint.position, new Vector3(0, 2.3f, 40));
         Assert.InRange(rope.localScale.z - reach, 0f, 1f);
@@ -139,8 +139,16 @@ public class PlayerTests : Scene
         Place(new Vector3(0, 1, -2));
         player.transform.rotation = Quaternion.Euler(0, 180, 0);
         Hold("Mouse0", 4);
-        Assert.True(crate.linearVelocity.z > 10f);
+        Assert.InRange(crate.linearVelocity.magnitude, 5f, 6f);
         Assert.Equal(0f, body.linearVelocity.z, 3);
+
+        // A kinematic body is moved toward the hook point at the object pull speed.
+        crate.isKinematic = true;
+        Hold("");
+        float Gap() => Vector3.Distance(crate.position, manager.grapplingHook.hookPoint.position);
+        float gap = Gap();
+        Hold("Mouse0", 4);
+        Assert.Equal(gap - 0.3f, Gap(), 3);
     }
 
     [Fact]
