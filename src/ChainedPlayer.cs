@@ -10,6 +10,9 @@ public class ChainedPlayer : NetworkBehaviour
     public float moveSpeed = 5f;
     private Vector3 offset;
 
+    // The player that joined before the newest one, in join order
+    public static NetworkIdentity PreviousPlayer => NetworkServer.connections.Values.ElementAt(NetworkServer.connections.Count - 2).identity;
+
     void Start()
     {
         if (isServer)
@@ -20,7 +23,7 @@ public class ChainedPlayer : NetworkBehaviour
             }
             else
             {
-                leader = NetworkServer.connections.Values.ElementAt(NetworkServer.connections.Count - 2).identity;
+                leader = PreviousPlayer;
             }
         }
     }

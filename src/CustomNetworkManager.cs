@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Mirror;
 
@@ -13,7 +12,7 @@ public class CustomNetworkManager : NetworkManager
         if (players.Length > 1)
         {
             ChainedPlayer current = conn.identity.GetComponent<ChainedPlayer>();
-            NetworkIdentity previous = NetworkServer.connections.Values.ElementAt(NetworkServer.connections.Count - 2).identity;
+            NetworkIdentity previous = ChainedPlayer.PreviousPlayer;
             
             current.SetLeader(previous);
         }
