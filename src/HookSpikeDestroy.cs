@@ -9,10 +9,8 @@ public class HookSpikeDestroy : NetworkBehaviour
 
     void Start()
     {
-        Vector3 transformik = startpoint.transform.position + new Vector3(0, -6, 0f);
-        startpoint.transform.position = transformik;
+        startpoint.position += new Vector3(0, -6, 0);
 
-        startpoint.transform.position = transformik;
         windFloat.enabled = true;
 
         if (isServer)
