@@ -88,11 +88,11 @@ public class InputManager : NetworkBehaviour
         if (Input.GetKeyDown(KeyCode.Space) && manager.status == Status.sit)
         {
             manager.animationManager.anim.SetBool("point", true);
-            StartCoroutine(bh());
+            StartCoroutine(ResetPointer());
         }
     }
 
-    IEnumerator bh()
+    IEnumerator ResetPointer()
     {
         yield return new WaitForSeconds(1f); // تنظیم تأخیر زمانی دلخواه
         manager.animationManager.anim.SetBool("point", false); // بازنشانی پرچم

@@ -5,8 +5,8 @@ public class PlayerCamControll : MonoBehaviour
 {
 
     public Transform camParent;
-    public void CrounchCamChange(float x, float y)
+    public void CrounchCamChange(float height, float duration)
     {
-        camParent.DOLocalMoveY(x, y);
+        camParent.DOLocalMoveY(height, duration);
     }
 }
