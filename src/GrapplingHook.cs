@@ -51,12 +51,7 @@ public class GrapplingHook : NetworkBehaviour
 
     void Update()
     {
-        float distance = Vector3.Distance(hookPoint.position, grapplePoint);
         canGrapple = CheckIfNearGrappleTarget();
-        if(IsLookingAtGrappleSurface() == false && canGrapple == false)
-        {
-            canGrapple = false;
-        }
 
         // Inputs
         if (Input.GetKeyDown(KeyCode.F) || Input.GetButtonDown("GrappleButton"))
@@ -136,8 +131,8 @@ public class GrapplingHook : NetworkBehaviour
         // Ensure spawnPrefab is set, and the point is within the hook's reach, before using it
         if (spawnPrefab != null && Vector3.Distance(position, playerCamera.transform.position) <= maxDistance)
         {
-            var obj = Quaternion.LookRotation(normal);
-            NetworkServer.Spawn(Instantiate(spawnPrefab, position, obj));
+            var rotation = Quaternion.LookRotation(normal);
+            NetworkServer.Spawn(Instantiate(spawnPrefab, position, rotation));
         }
     }
 
@@ -344,12 +339,12 @@ public class GrapplingHook : NetworkBehaviour
 
         if (clientRope == null || clientPoint == null) return;
 
-        Vector3 midpoint1 = (clientPoint.position + grapplePoint) / 2;
-        clientRope.position = midpoint1;
+        Vector3 clientMidpoint = (clientPoint.position + grapplePoint) / 2;
+        clientRope.position = clientMidpoint;
         clientRope.LookAt(grapplePoint);
-        float distance1 = Vector3.Distance(clientPoint.position, grapplePoint);
+        float clientDistance = Vector3.Distance(clientPoint.position, grapplePoint);
 
         // Adjust scale to stretch the rope
-        clientRope.localScale = new Vector3(normalRopeScale.x, normalRopeScale.y, distance1);
+        clientRope.localScale = new Vector3(normalRopeScale.x, normalRopeScale.y, clientDistance);
     }
 }
