@@ -7,12 +7,12 @@ public class AlignRigidbodyToTarget : MonoBehaviour
 {
     public Transform target;
     private Transform tr;
-    private Rigidbody r;
+    private Rigidbody rb;
 
     private void Start()
     {
         tr = transform;
-        r = GetComponent<Rigidbody>();
+        rb = GetComponent<Rigidbody>();
 
         if (target == null)
         {
@@ -25,11 +25,11 @@ public class AlignRigidbodyToTarget : MonoBehaviour
 
     private void FixedUpdate()
     {
-        Vector3 directionToTarget = tr.forward;
-        Vector3 position = (tr.position - target.position).normalized;
-        Vector3 rotationToTarget = Quaternion.FromToRotation(tr.up, position) * directionToTarget;
+        Vector3 forward = tr.forward;
+        Vector3 awayFromTarget = (tr.position - target.position).normalized;
+        Vector3 alignedForward = Quaternion.FromToRotation(tr.up, awayFromTarget) * forward;
 
-        Quaternion targetRotation = Quaternion.LookRotation(rotationToTarget, position);
-        r.MoveRotation(targetRotation);
+        Quaternion targetRotation = Quaternion.LookRotation(alignedForward, awayFromTarget);
+        rb.MoveRotation(targetRotation);
     }
 }
