@@ -16,7 +16,7 @@ public class CreateRigObjecty : NetworkBehaviour
     [Server]
     void SpawnObject()
     {
-        Vector3 spawnPosition = transform.position + (Vector3.forward);
+        Vector3 spawnPosition = transform.position + Vector3.forward;
         GameObject spawnedObject = Instantiate(objectPrefab, spawnPosition, Quaternion.identity);
         NetworkServer.Spawn(spawnedObject);
     }

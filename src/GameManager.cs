@@ -146,13 +146,13 @@ public class GameManager : NetworkBehaviour
         objectSpawner.enabled = true;
 
         // Set the parent and position for the gun
-        grapplingHook.hookPoint = rigFollowPos.transform.GetChild(0);
+        grapplingHook.hookPoint = rigFollowPos.GetChild(0);
         // Reparent first, then copy world position and rotation; localScale is copied as is, so
         // size matches only if both parents share a scale.
         gun.SetParent(rigFollowPos);
-        gun.transform.position = gunPos.position;
-        gun.transform.rotation = gunPos.rotation;
-        gun.transform.localScale = gunPos.transform.localScale;
+        gun.position = gunPos.position;
+        gun.rotation = gunPos.rotation;
+        gun.localScale = gunPos.localScale;
         gunSway.enabled = true;
 
         

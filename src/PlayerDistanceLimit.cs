@@ -72,7 +72,7 @@ public class PlayerDistanceLimit : NetworkBehaviour
         }
 
         // Hedef kendi oyuncumuzsa, hedefi temizle
-        if (targetObject != null && targetObject == GetComponentInParent<PlayerCheck>().gameObject.transform)
+        if (targetObject != null && targetObject == GetComponentInParent<PlayerCheck>().transform)
         {
             targetObject = null;
         }
